@@ -1,0 +1,10 @@
+namespace SeltaVel.Models.RequestModel
+{
+    /// <summary>
+    /// Carries only the mobile number.
+    /// </summary>
+    public class Auth_Params
+    {
+        public string Mobile { get; set; }
+    }
+}
