@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
-# Starts a throwaway PostgreSQL cluster with the schema loaded, then runs the tests
-# (bash run.sh test) or serves the API on http://localhost:5000 (bash run.sh start).
+# Starts a throwaway PostgreSQL cluster with the schema loaded and the stand-ins in stubs/ on
+# localhost:8000, then runs the tests (bash run.sh test) or serves the API on
+# http://localhost:5000 (bash run.sh start).
 set -euo pipefail
 cd "$(dirname "$0")"
 mode=${1:-}
@@ -17,7 +18,9 @@ rm -rf "$pgdata" && mkdir -p "$pgdata"
 as_postgres "$pgbin/initdb" -D "$pgdata" -U postgres --auth=trust >/dev/null
 as_postgres "$pgbin/pg_ctl" -D "$pgdata" -l "$pgdata/server.log" -w \
     -o "-p $port -k $pgdata -c listen_addresses=localhost" start >/dev/null
-trap 'as_postgres "$pgbin/pg_ctl" -D "$pgdata" stop -m fast >/dev/null' EXIT
+python3 stubs/services.py &
+stubs=$!
+trap 'kill $stubs; as_postgres "$pgbin/pg_ctl" -D "$pgdata" stop -m fast >/dev/null' EXIT
 psql="$pgbin/psql -q -v ON_ERROR_STOP=1 -h localhost -p $port -U postgres"
 $psql -d postgres -c "create database seltavel"
 $psql -d seltavel -f src/Database/schema.sql

@@ -74,9 +74,11 @@ namespace SeltaVel.Tests
             return await response.Content.ReadFromJsonAsync<T>();
         }
 
-        private async Task<HttpResponseMessage> Post(string url, params (string name, string value)[] headers)
+        private async Task<HttpResponseMessage> Post(string url, object body, params (string name, string value)[] headers)
         {
-            return await _client.SendAsync(Request(HttpMethod.Post, url, headers));
+            var request = Request(HttpMethod.Post, url, headers);
+            request.Content = body == null ? null : JsonContent.Create(body);
+            return await _client.SendAsync(request);
         }
 
         [Fact]
@@ -126,7 +128,7 @@ namespace SeltaVel.Tests
         public async Task Account_ListsTheActiveAccountsOnTheMobileWithTheirPickedSubjects()
         {
             var world = await Seed();
-            await Post("api/Student/addsubject", ("token", world.token), ("subjects", world.maths + ","));
+            await Post("api/Student/addsubject", null, ("token", world.token), ("subjects", world.maths + ","));
             await Sql("insert into student_master(unique_key, mobile, first_name, is_active) values($1, $2, 'Gone', false)", "old" + _id, world.mobile);
 
             var accounts = await Get<List<Account>>("api/User/Account?mobile=" + world.mobile);
@@ -156,7 +158,7 @@ namespace SeltaVel.Tests
 
             for (int i = 0; i < 2; i++)
             {
-                var response = await Post("api/Student/addsubject", ("token", world.token), ("subjects", $"{world.maths},{world.physics},"));
+                var response = await Post("api/Student/addsubject", null, ("token", world.token), ("subjects", $"{world.maths},{world.physics},"));
                 Assert.True(await response.Content.ReadFromJsonAsync<bool>());
             }
 
@@ -170,7 +172,7 @@ namespace SeltaVel.Tests
         {
             var world = await Seed();
 
-            var response = await Post("api/Student/addsubject", ("token", world.token), ("subjects", ""));
+            var response = await Post("api/Student/addsubject", null, ("token", world.token), ("subjects", ""));
 
             Assert.False(response.IsSuccessStatusCode);
             var subjects = await Get<List<SubjectResponse>>("api/Student/subjects", ("token", world.token));
@@ -182,11 +184,7 @@ namespace SeltaVel.Tests
         {
             var world = await Seed();
 
-            var response = await _client.SendAsync(new HttpRequestMessage(HttpMethod.Post, "api/Student/AddNote")
-            {
-                Headers = { { "token", world.token } },
-                Content = JsonContent.Create(new { contentHeader = "Head " + _id, content = "Body " + _id })
-            });
+            var response = await Post("api/Student/AddNote", new { contentHeader = "Head " + _id, content = "Body " + _id }, ("token", world.token));
             Assert.True(await response.Content.ReadFromJsonAsync<bool>());
 
             var note = Assert.Single(await Get<List<StudentNote>>("api/Student/Notes", ("token", world.token)));
@@ -201,10 +199,10 @@ namespace SeltaVel.Tests
             int noteId = await Insert("insert into student_notes(student_id, content_header, content_text) select student_id, 'h', 'c' from student_master where unique_key = $1 returning note_id", world.token);
             await Sql("insert into student_master(unique_key, mobile) values($1, $2)", "other" + _id, world.mobile);
 
-            await Post("api/Student/UpdateNote", ("token", "other" + _id), ("noteId", noteId.ToString()));
+            await Post("api/Student/UpdateNote", null, ("token", "other" + _id), ("noteId", noteId.ToString()));
             Assert.Single(await Get<List<StudentNote>>("api/Student/Notes", ("token", world.token)));
 
-            var response = await Post("api/Student/UpdateNote", ("token", world.token), ("noteId", noteId.ToString()));
+            var response = await Post("api/Student/UpdateNote", null, ("token", world.token), ("noteId", noteId.ToString()));
             Assert.True(await response.Content.ReadFromJsonAsync<bool>());
             Assert.Empty(await Get<List<StudentNote>>("api/Student/Notes", ("token", world.token)));
         }
@@ -227,6 +225,25 @@ namespace SeltaVel.Tests
             var keywords = await Get<List<Params>>("api/Student/Keywords", ("token", "t"), ("entity", "inst" + _id), ("course", "CLASS" + _id), ("subject", "maths"));
 
             Assert.Equal(new[] { "first", "second" }, keywords.Select(k => k.Value));
+        }
+
+        [Fact]
+        public async Task Search_ReturnsTheAnswerServiceAnswerToTheQuestion()
+        {
+            var response = await Post("api/Student/Search", new { subject = "Maths", question = "What is a prime " + _id + "?" }, ("token", "t"), ("key", "k"));
+
+            var answer = await response.Content.ReadFromJsonAsync<OpenAiResponse>();
+            Assert.Equal(("success", "What is a prime " + _id + "?"), (answer.status, answer.question));
+            Assert.Contains("What is a prime " + _id + "?", answer.answer);
+        }
+
+        [Fact]
+        public async Task Search_RefusesAnEmptyQuestion()
+        {
+            var response = await Post("api/Student/Search", new { subject = "Maths", question = "" }, ("token", "t"), ("key", "k"));
+
+            var answer = await response.Content.ReadFromJsonAsync<OpenAiResponse>();
+            Assert.Equal(("fail", "Question must be provided"), (answer.status, answer.comments));
         }
     }
 }

@@ -83,7 +83,7 @@ namespace SeltaVel.Controllers
             {
                 var client = _httpClientFactory.CreateClient();
 
-                var apiUrl = "http://127.0.0.1:8000/ask";
+                var apiUrl = HttpContext.RequestServices.GetRequiredService<IConfiguration>()["AskUrl"];
 
                 var request = new HttpRequestMessage(HttpMethod.Post, apiUrl);
                 request.Headers.Add("Authorization", $"Bearer {token}");
