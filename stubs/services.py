@@ -1,7 +1,8 @@
 #!/usr/bin/env python3
 """Stand-in for the outside services that the API calls, which can't be had here; it is not the real
 service. POST /ask stands in for the AI answer service: it answers the question it is sent, in the
-context sent with it. Listens on localhost:8000."""
+context sent with it. POST /sms stands in for the SMS gateway: it prints each text message with
+its mobile, so that the sign-in code is read off its output. Listens on localhost:8000."""
 import json
 from datetime import datetime
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -15,7 +16,12 @@ def ask(request):
             "question": question, "answer": answer, "executionTime": datetime.now().isoformat()}
 
 
-ROUTES = {"/ask": ask}
+def sms(request):
+    print(f"SMS to {request['mobile']}: {request['message']}", flush=True)
+    return {"status": "sent"}
+
+
+ROUTES = {"/ask": ask, "/sms": sms}
 
 
 class Handler(BaseHTTPRequestHandler):

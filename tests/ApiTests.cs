@@ -245,5 +245,43 @@ namespace SeltaVel.Tests
             var answer = await response.Content.ReadFromJsonAsync<OpenAiResponse>();
             Assert.Equal(("fail", "Question must be provided"), (answer.status, answer.comments));
         }
+
+        private async Task<T> Read<T>(Task<HttpResponseMessage> response)
+        {
+            return await (await response).Content.ReadFromJsonAsync<T>();
+        }
+
+        [Fact]
+        public async Task SignIn_TheVerifiedCodeGivesTheTokenThatListsTheNotes()
+        {
+            var world = await Seed();
+            await Sql("insert into student_notes(student_id, content_header, content_text) select student_id, $2, 'c' from student_master where unique_key = $1", world.token, "Head " + _id);
+
+            var sent = await Read<ResponseOutput<string>>(Post("api/Auth/auth", new { mobile = world.mobile }));
+            Assert.Equal("success", sent.Status);
+            var otp = (string)await Sql("select otp from student_master where unique_key = $1", world.token);
+            var verified = await Read<ResponseOutput<List<UserProfileResonse>>>(Post("api/Auth/verify", new { mobile = world.mobile, otp }));
+
+            var profile = Assert.Single(verified.Data);
+            Assert.Equal(("success", world.token, "Asha Rao", "Class " + _id), (verified.Status, profile.key, profile.name, profile.learningClass));
+            var note = Assert.Single(await Get<List<StudentNote>>("api/Student/Notes", ("token", profile.key)));
+            Assert.Equal("Head " + _id, note.ContentHeader);
+        }
+
+        [Fact]
+        public async Task SignIn_FailsForAWrongCodeAnUnknownMobileAndAnEmptyMobile()
+        {
+            var world = await Seed();
+            await Post("api/Auth/auth", new { mobile = world.mobile });
+            var otp = (string)await Sql("select otp from student_master where unique_key = $1", world.token);
+
+            var wrong = await Read<ResponseOutput<List<UserProfileResonse>>>(Post("api/Auth/verify", new { mobile = world.mobile, otp = "x" + otp }));
+            var unknown = await Read<ResponseOutput<string>>(Post("api/Auth/auth", new { mobile = "0" + _id }));
+            var empty = await Read<ResponseOutput<string>>(Post("api/Auth/auth", new { mobile = "" }));
+
+            Assert.Equal(("fail", null), (wrong.Status, wrong.Data));
+            Assert.Equal("fail", unknown.Status);
+            Assert.Equal("fail", empty.Status);
+        }
     }
 }

@@ -30,6 +30,7 @@ create table student_master (
     mobile text not null,
     first_name text,
     last_name text,
+    otp text,
     is_active boolean not null default true
 );
 
