@@ -81,6 +81,11 @@ namespace SeltaVel.Tests
             return await _client.SendAsync(request);
         }
 
+        private async Task<T> Read<T>(Task<HttpResponseMessage> response)
+        {
+            return await (await response).Content.ReadFromJsonAsync<T>();
+        }
+
         [Fact]
         public async Task Insitutes_ListsTheActiveInstitutesWithTheirDescription()
         {
@@ -158,8 +163,7 @@ namespace SeltaVel.Tests
 
             for (int i = 0; i < 2; i++)
             {
-                var response = await Post("api/Student/addsubject", null, ("token", world.token), ("subjects", $"{world.maths},{world.physics},"));
-                Assert.True(await response.Content.ReadFromJsonAsync<bool>());
+                Assert.True(await Read<bool>(Post("api/Student/addsubject", null, ("token", world.token), ("subjects", $"{world.maths},{world.physics},"))));
             }
 
             var subjects = await Get<List<SubjectResponse>>("api/Student/subjects", ("token", world.token));
@@ -184,8 +188,7 @@ namespace SeltaVel.Tests
         {
             var world = await Seed();
 
-            var response = await Post("api/Student/AddNote", new { contentHeader = "Head " + _id, content = "Body " + _id }, ("token", world.token));
-            Assert.True(await response.Content.ReadFromJsonAsync<bool>());
+            Assert.True(await Read<bool>(Post("api/Student/AddNote", new { contentHeader = "Head " + _id, content = "Body " + _id }, ("token", world.token))));
 
             var note = Assert.Single(await Get<List<StudentNote>>("api/Student/Notes", ("token", world.token)));
             Assert.Equal(("Head " + _id, "Body " + _id), (note.ContentHeader, note.Content));
@@ -202,8 +205,7 @@ namespace SeltaVel.Tests
             await Post("api/Student/UpdateNote", null, ("token", "other" + _id), ("noteId", noteId.ToString()));
             Assert.Single(await Get<List<StudentNote>>("api/Student/Notes", ("token", world.token)));
 
-            var response = await Post("api/Student/UpdateNote", null, ("token", world.token), ("noteId", noteId.ToString()));
-            Assert.True(await response.Content.ReadFromJsonAsync<bool>());
+            Assert.True(await Read<bool>(Post("api/Student/UpdateNote", null, ("token", world.token), ("noteId", noteId.ToString()))));
             Assert.Empty(await Get<List<StudentNote>>("api/Student/Notes", ("token", world.token)));
         }
 
@@ -230,9 +232,8 @@ namespace SeltaVel.Tests
         [Fact]
         public async Task Search_ReturnsTheAnswerServiceAnswerToTheQuestion()
         {
-            var response = await Post("api/Student/Search", new { subject = "Maths", question = "What is a prime " + _id + "?" }, ("token", "t"), ("key", "k"));
+            var answer = await Read<OpenAiResponse>(Post("api/Student/Search", new { subject = "Maths", question = "What is a prime " + _id + "?" }, ("token", "t"), ("key", "k")));
 
-            var answer = await response.Content.ReadFromJsonAsync<OpenAiResponse>();
             Assert.Equal(("success", "What is a prime " + _id + "?"), (answer.status, answer.question));
             Assert.Contains("What is a prime " + _id + "?", answer.answer);
         }
@@ -240,15 +241,9 @@ namespace SeltaVel.Tests
         [Fact]
         public async Task Search_RefusesAnEmptyQuestion()
         {
-            var response = await Post("api/Student/Search", new { subject = "Maths", question = "" }, ("token", "t"), ("key", "k"));
+            var answer = await Read<OpenAiResponse>(Post("api/Student/Search", new { subject = "Maths", question = "" }, ("token", "t"), ("key", "k")));
 
-            var answer = await response.Content.ReadFromJsonAsync<OpenAiResponse>();
             Assert.Equal(("fail", "Question must be provided"), (answer.status, answer.comments));
-        }
-
-        private async Task<T> Read<T>(Task<HttpResponseMessage> response)
-        {
-            return await (await response).Content.ReadFromJsonAsync<T>();
         }
 
         [Fact]
