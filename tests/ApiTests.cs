@@ -4,6 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
 using SeltaVel.Models;
 using SeltaVel.Models.ResponseModel;
+using SeltaVel.Services.Interfaces;
 using Xunit;
 
 namespace SeltaVel.Tests
@@ -16,12 +17,14 @@ namespace SeltaVel.Tests
     {
         private readonly HttpClient _client;
         private readonly DBHelper _helper;
+        private readonly IServiceProvider _services;
         private readonly string _id = Guid.NewGuid().ToString("N").Substring(0, 8);
 
         public ApiTests(WebApplicationFactory<Program> factory)
         {
             _client = factory.CreateClient();
             _helper = factory.Services.GetRequiredService<DBHelper>();
+            _services = factory.Services;
         }
 
         private Task<object> Sql(string sSql, params object[] values)
@@ -136,11 +139,12 @@ namespace SeltaVel.Tests
             await Post("api/Student/addsubject", null, ("token", world.token), ("subjects", world.maths + ","));
             await Sql("insert into student_master(unique_key, mobile, first_name, is_active) values($1, $2, 'Gone', false)", "old" + _id, world.mobile);
 
-            var accounts = await Get<List<Account>>("api/User/Account?mobile=" + world.mobile);
+            var accounts = await Get<List<Account>>("api/User/Account?mobile=" + world.mobile, ("token", world.token));
 
             var account = Assert.Single(accounts);
             Assert.Equal(("Asha", "Rao", "Maths " + _id), (account.first_name, account.last_name, account.subjects));
-            Assert.Empty(await Get<List<Account>>("api/User/Account?mobile=0" + _id));
+            Assert.Empty(await Get<List<Account>>("api/User/Account?mobile=0" + _id, ("token", world.token)));
+            Assert.Empty(await Get<List<Account>>("api/User/Account?mobile=" + world.mobile));
         }
 
         [Fact]
@@ -193,6 +197,8 @@ namespace SeltaVel.Tests
             var note = Assert.Single(await Get<List<StudentNote>>("api/Student/Notes", ("token", world.token)));
             Assert.Equal(("Head " + _id, "Body " + _id), (note.ContentHeader, note.Content));
             Assert.Empty(await Get<List<StudentNote>>("api/Student/Notes", ("token", "none" + _id)));
+            Assert.False(await Read<bool>(Post("api/Student/AddNote", new { contentHeader = "Lost " + _id, content = "c" }, ("token", "none" + _id))));
+            Assert.Equal(0L, await Sql("select count(*) from student_notes where content_header = $1", "Lost " + _id));
         }
 
         [Fact]
@@ -227,6 +233,9 @@ namespace SeltaVel.Tests
             var keywords = await Get<List<Params>>("api/Student/Keywords", ("token", "t"), ("entity", "inst" + _id), ("course", "CLASS" + _id), ("subject", "maths"));
 
             Assert.Equal(new[] { "first", "second" }, keywords.Select(k => k.Value));
+            var world = await Seed();
+            var service = _services.CreateScope().ServiceProvider.GetRequiredService<IStudentService>();
+            Assert.True(await service.GetSearchByKeyword(world.token, keywords[0].Name, "IRS"));
         }
 
         [Fact]

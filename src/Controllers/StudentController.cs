@@ -98,7 +98,9 @@ namespace SeltaVel.Controllers
                     OpenAiResponse openAiResult = JsonSerializer.Deserialize<OpenAiResponse>(result);
                     return Ok(openAiResult);
                 }
-                return Ok(response.StatusCode.ToString() + "Api call failed");
+                openAiResponse.status = "fail";
+                openAiResponse.comments = response.StatusCode.ToString() + " Api call failed";
+                return StatusCode(StatusCodes.Status502BadGateway, openAiResponse);
             }
             catch (Exception ex)
             {

@@ -39,9 +39,9 @@ namespace SeltaVel.Controllers
         }
 
         [HttpGet("Account")]
-        public async Task<IActionResult> GetAccount(string mobile)
+        public async Task<IActionResult> GetAccount([FromHeader] string token, string mobile)
         {
-            return Ok(await _service.GetAccount(mobile));
+            return Ok(await _service.GetAccount(token, mobile));
         }
     }
 }

@@ -93,7 +93,7 @@ select sub.subject_id, sub.subject_name, sub.display_name as subject_display_nam
 from subject_master sub
     inner join course_master cm on cm.course_id = sub.course_id;
 
-create function get_student_accounts(p_mobile text)
+create function get_student_accounts(p_mobile text, p_token text)
 returns table (first_name text, last_name text, mobile text, subjects text)
 language sql as $$
     select s.first_name, s.last_name, s.mobile,
@@ -102,6 +102,7 @@ language sql as $$
         left join student_subject_map map on map.student_id = s.student_id and map.is_active = true
         left join subject_master sub on sub.subject_id = map.subject_id
     where s.mobile = p_mobile and s.is_active = true
+      and exists (select 1 from student_master o where o.unique_key = p_token and o.mobile = p_mobile and o.is_active = true)
     group by s.student_id
 $$;
 

@@ -131,13 +131,17 @@ namespace SeltaVel.Services
 
         /// <summary>
         /// Stores a note for the student resolved from the token. An unknown token yields student
-        /// id 0, and the insert still runs with that id.
+        /// id 0, which is not signed in: nothing is stored and false comes back.
         /// </summary>
         public async Task<bool> AddNote(string token, StudentNote note)
         {
             var notes = new List<StudentNote>();
 
             int studentId = await _commonService.GetLoggedInUser(token);
+            if (studentId == 0)
+            {
+                return false;
+            }
             string sSql = "insert into student_notes(student_id, content_header, content_text, timestamp, is_active) " +
                             " values(@student_id, @content_header, @content_body, CURRENT_TIMESTAMP, true)";
             var sqlCommand = new Npgsql.NpgsqlCommand(sSql);
@@ -229,19 +233,21 @@ namespace SeltaVel.Services
         }
 
         /// <summary>
-        /// for fetching search item
+        /// for fetching search item: true when an active student's token, the keyword id given as
+        /// key and an active keyword whose text holds the search text match
         /// </summary>
         public async Task<bool> GetSearchByKeyword(string token, string key, string searchText)
         {
             bool result = false;
-            string sSql = "select keyword_id, keyword_text from keyword_context_map " +
-                          " where is_active = true and LOWER(entity_name) = @p_entity_name and LOWER(course_name) = @p_course_name and LOWER(subject_name) = @p_subject_name order by sort_order asc";
+            string sSql = "select K.keyword_id from keyword_context_map K " +
+                          " inner join student_master S on S.unique_key = @p_token and S.is_active = true " +
+                          " where K.is_active = true and K.keyword_id::text = @p_key and K.keyword_text ILIKE '%' || @p_search || '%'";
 
             var sqlCommand = new Npgsql.NpgsqlCommand(sSql);
             sqlCommand.Parameters.Add("@p_token", NpgsqlTypes.NpgsqlDbType.Text).Value = token;
             sqlCommand.Parameters.Add("@p_key", NpgsqlTypes.NpgsqlDbType.Text).Value = key;
             sqlCommand.Parameters.Add("@p_search", NpgsqlTypes.NpgsqlDbType.Text).Value = searchText;
-            await _helper.SqlExecuteNonQuery(sqlCommand);
+            result = await _helper.SqlExecuteScaler(sqlCommand) != null;
 
             return result;
         }

@@ -135,16 +135,17 @@ namespace SeltaVel.Services
         }
 
         /// <summary>
-        /// A null mobile is sent as an empty string, so the database function always receives a
-        /// text value.
+        /// A null mobile or token is sent as an empty string, so the database function always
+        /// receives text values. Only the token of an active student on that mobile gets its accounts.
         /// </summary>
-        public async Task<List<Account>> GetAccount(string mobile)
+        public async Task<List<Account>> GetAccount(string token, string mobile)
         {
             var accounts = new List<Account>();
 
-            string sSql = "Select * from public.get_student_accounts(@mobile)";
+            string sSql = "Select * from public.get_student_accounts(@mobile, @token)";
             var sqlCommand = new Npgsql.NpgsqlCommand(sSql);
             sqlCommand.Parameters.Add("@mobile", NpgsqlTypes.NpgsqlDbType.Text).Value = mobile ?? string.Empty;
+            sqlCommand.Parameters.Add("@token", NpgsqlTypes.NpgsqlDbType.Text).Value = token ?? string.Empty;
 
             // The column names read below must match those returned by get_student_accounts.
             DataTable dt = await _helper.SqlExecuteReader(sqlCommand);

@@ -10,6 +10,6 @@ namespace SeltaVel.Services.Interfaces
         Task<List<CourseMaster>> GetClassList(string institute);
         Task<List<SubjectMaster>> GetSubjectList(string optClass);
         Task<List<ProductVideo>> GetVideoList();
-        Task<List<Account>> GetAccount(string mobile);
+        Task<List<Account>> GetAccount(string token, string mobile);
     }
 }
