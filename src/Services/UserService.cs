@@ -107,7 +107,7 @@ namespace SeltaVel.Services
         /// </summary>
         public async Task<List<ProductVideo>> GetVideoList()
         {
-            var subjects = new List<ProductVideo>();
+            var videos = new List<ProductVideo>();
 
             string sSql = "select * from product_videos where is_active = true";
             var sqlCommand = new Npgsql.NpgsqlCommand(sSql);
@@ -127,11 +127,11 @@ namespace SeltaVel.Services
                         IsActive = Convert.ToBoolean(dr["is_active"]),
                         Timestamp = Convert.ToDateTime(dr["created_on"])
                     };
-                    subjects.Add(videoLink);
+                    videos.Add(videoLink);
                 }
             }
 
-            return subjects;
+            return videos;
         }
 
         /// <summary>
