@@ -19,8 +19,7 @@ namespace SeltaVel.Controllers
         [HttpPost("auth")]
         public async Task<IActionResult> Authenticate([FromBody] AuthRequest req)
         {
-            string mobileNumber = req?.mobile;
-            return Ok(await _auth.Authenticate(mobileNumber));
+            return Ok(await _auth.Authenticate(req?.mobile));
         }
 
         [HttpPost("verify")]

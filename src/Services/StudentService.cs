@@ -74,9 +74,6 @@ namespace SeltaVel.Services
         /// </summary>
         public async Task<bool> AddSubjectDetail(string token, string subjects)
         {
-            bool isInserted = false;
-            string SQLString = string.Empty;
-
             // Null or empty input is rejected before the string is trimmed.
             if (string.IsNullOrEmpty(subjects))
             {
@@ -92,9 +89,8 @@ namespace SeltaVel.Services
             sqlCommand.Parameters.Add("@p_token", NpgsqlTypes.NpgsqlDbType.Text).Value = token;
 
             await _helper.SqlExecuteNonQuery(sqlCommand);
-            isInserted = true;
 
-            return isInserted;
+            return true;
         }
 
         /// <summary>
@@ -135,8 +131,6 @@ namespace SeltaVel.Services
         /// </summary>
         public async Task<bool> AddNote(string token, StudentNote note)
         {
-            var notes = new List<StudentNote>();
-
             int studentId = await _commonService.GetLoggedInUser(token);
             if (studentId == 0)
             {
@@ -159,8 +153,6 @@ namespace SeltaVel.Services
         /// </summary>
         public async Task<bool> UpdateNote(string token, int noteId)
         {
-            var notes = new List<StudentNote>();
-
             string sSql = "CALL public.usp_student_deletenote(@p_note_id, @p_token)";
             var sqlCommand = new Npgsql.NpgsqlCommand(sSql);
             sqlCommand.Parameters.Add("@p_note_id", NpgsqlTypes.NpgsqlDbType.Integer).Value = noteId;
@@ -238,7 +230,6 @@ namespace SeltaVel.Services
         /// </summary>
         public async Task<bool> GetSearchByKeyword(string token, string key, string searchText)
         {
-            bool result = false;
             string sSql = "select K.keyword_id from keyword_context_map K " +
                           " inner join student_master S on S.unique_key = @p_token and S.is_active = true " +
                           " where K.is_active = true and K.keyword_id::text = @p_key and K.keyword_text ILIKE '%' || @p_search || '%'";
@@ -247,9 +238,7 @@ namespace SeltaVel.Services
             sqlCommand.Parameters.Add("@p_token", NpgsqlTypes.NpgsqlDbType.Text).Value = token;
             sqlCommand.Parameters.Add("@p_key", NpgsqlTypes.NpgsqlDbType.Text).Value = key;
             sqlCommand.Parameters.Add("@p_search", NpgsqlTypes.NpgsqlDbType.Text).Value = searchText;
-            result = await _helper.SqlExecuteScaler(sqlCommand) != null;
-
-            return result;
+            return await _helper.SqlExecuteScaler(sqlCommand) != null;
         }
     }
 }
