@@ -50,9 +50,9 @@ namespace SeltaVel.Controllers
         }
 
         [HttpPost("UpdateNote")]
-        public async Task<IActionResult> UpdateNote([FromHeader] string token, [FromHeader] int noteId)
+        public async Task<IActionResult> DeleteNote([FromHeader] string token, [FromHeader] int noteId)
         {
-            return Ok(await _service.UpdateNote(token, noteId));
+            return Ok(await _service.DeleteNote(token, noteId));
         }
 
         [HttpGet("Chapters")]

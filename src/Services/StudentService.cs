@@ -148,10 +148,9 @@ namespace SeltaVel.Services
         }
 
         /// <summary>
-        /// Despite its name, this calls the delete procedure for the note, passing the token
-        /// alongside the note id.
+        /// Calls the delete procedure for the note, passing the token alongside the note id.
         /// </summary>
-        public async Task<bool> UpdateNote(string token, int noteId)
+        public async Task<bool> DeleteNote(string token, int noteId)
         {
             string sSql = "CALL public.usp_student_deletenote(@p_note_id, @p_token)";
             var sqlCommand = new Npgsql.NpgsqlCommand(sSql);

@@ -12,7 +12,7 @@ namespace SeltaVel.Services.Interfaces
         Task<bool> AddSubjectDetail(string token, string addSubject);
         Task<List<StudentNote>> GetNotes(string token);
         Task<bool> AddNote(string token, StudentNote note);
-        Task<bool> UpdateNote(string token, int noteId);
+        Task<bool> DeleteNote(string token, int noteId);
         Task<List<SubjectChapter>> GetChapters(string course, string subject);
         Task<List<Params>> GetKeywords(string token, string entity, string course, string subject);
         Task<bool>  GetSearchByKeyword(string token, string key, string searchText);
