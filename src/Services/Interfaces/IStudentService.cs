@@ -9,7 +9,7 @@ namespace SeltaVel.Services.Interfaces
     public interface IStudentService
     {
         Task<List<SubjectResponse>> GetSubjects(string token);
-        Task<bool> AddSubjectDetail(string token, string addSubject);
+        Task<bool> AddSubjectDetail(string token, string subjects);
         Task<List<StudentNote>> GetNotes(string token);
         Task<bool> AddNote(string token, StudentNote note);
         Task<bool> DeleteNote(string token, int noteId);
